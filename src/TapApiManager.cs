@@ -362,13 +362,7 @@ namespace AlmeRel.Unity
                     }
 
                 }, OnStandardVaultInfoFailure);
-            }, (code, response) => {
-                if (failure != null)
-                {
-                    string message = DeserializeFailureResponse(response);
-                    failure(code, message);
-                }
-            });
+            }, failure);
             
         }
 
@@ -414,13 +408,7 @@ namespace AlmeRel.Unity
 
                     }
                 }, OnStandardVaultInfoFailure);
-            }, (code, response) => {
-                if (failure != null)
-                {
-                    string message = DeserializeFailureResponse(response);
-                    failure(code, message);
-                }
-            });
+            }, failure);
             
         }
 

@@ -8,6 +8,7 @@ namespace AlmeRel.Unity
     {
         //live url
         private const string baseApiURL = "https://api.economy.example/";
+        private const string apiUrlVariable = "ALMEREL_API_URL";
 
         //headers
         private const string headContent = "Content-Type";
@@ -49,11 +50,16 @@ namespace AlmeRel.Unity
 
         }
 
+        /// <summary>
+        /// ALMEREL_API_URL when it is set (ending in a slash, as the paths are appended straight
+        /// to it), else the live url.
+        /// </summary>
         public static string BaseApiURL
         {
             get
             {
-                return baseApiURL;
+                string url = System.Environment.GetEnvironmentVariable(apiUrlVariable);
+                return string.IsNullOrEmpty(url) ? baseApiURL : url;
             }
         }
 
