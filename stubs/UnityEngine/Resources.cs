@@ -22,9 +22,7 @@ namespace UnityEngine
             {
                 return null;
             }
-            Object loaded = prefab ? LoadPrefab(file, path) : LoadAsset(typeof(T), file);
-            loaded.name = path;
-            return (T)loaded;
+            return (T)(prefab ? LoadPrefab(file, path) : LoadAsset(typeof(T), file));
         }
 
         /// <summary>
