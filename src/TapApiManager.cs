@@ -60,6 +60,7 @@ namespace AlmeRel.Unity
                     }
                 }
             }
+            web.Dispose();
         }
 
         /// <summary>
@@ -102,6 +103,7 @@ namespace AlmeRel.Unity
                     }
                 }
             }
+            web.Dispose();
         }
 
         /// <summary>
@@ -149,6 +151,7 @@ namespace AlmeRel.Unity
                     }
                 }
             }
+            web.Dispose();
         }
 
         //============================================================================
@@ -322,6 +325,14 @@ namespace AlmeRel.Unity
 
         public void CheckoutCurrency(int premiumCurrencyValue, int earnedCurrencyValue, Action<ITapVault> success = null, Action<int, string> failure = null)
         {
+            if (isMovingCurrency)
+            {
+                StartCoroutine(WaitForCurrencyMove(() => CheckoutCurrency(premiumCurrencyValue, earnedCurrencyValue, success, failure)));
+                return;
+            }
+            isMovingCurrency = true;
+            success = EndCurrencyMove(success);
+            failure = EndCurrencyMove(failure);
 
             GetStandardVaultInfo(successRes => {
 
@@ -332,7 +343,7 @@ namespace AlmeRel.Unity
 
                     int _checkDailyExportCount = successResp.DailyExportCount;
 
-                    if (_checkDailyExportCount <= _dailyExportCountMax)
+                    if (_checkDailyExportCount < _dailyExportCountMax)
                     {
 
                         int _remainingPremiumCurrency   = successResp.PremiumCurrency + premiumCurrencyValue;
@@ -361,13 +372,21 @@ namespace AlmeRel.Unity
 
                     }
 
-                }, OnStandardVaultInfoFailure);
+                }, failure);
             }, failure);
             
         }
 
         public void CheckinCurrency(int premiumCurrencyValue, int earnedCurrencyValue, Action<ITapVault> success = null, Action<int, string> failure = null)
         {
+            if (isMovingCurrency)
+            {
+                StartCoroutine(WaitForCurrencyMove(() => CheckinCurrency(premiumCurrencyValue, earnedCurrencyValue, success, failure)));
+                return;
+            }
+            isMovingCurrency = true;
+            success = EndCurrencyMove(success);
+            failure = EndCurrencyMove(failure);
 
             GetStandardVaultInfo(successRes => {
 
@@ -380,7 +399,7 @@ namespace AlmeRel.Unity
 
                     int _checkDailyImportCount = successResp.DailyImportCount;
 
-                    if (_checkDailyImportCount <= _dailyImportCountMax && premiumCurrencyValue <= _dailyImportPremiumCurrencyMax && earnedCurrencyValue <= _dailyImportEarnedCurrencyMax)
+                    if (_checkDailyImportCount < _dailyImportCountMax && premiumCurrencyValue <= _dailyImportPremiumCurrencyMax && earnedCurrencyValue <= _dailyImportEarnedCurrencyMax)
                     {
                         int _remainingPremiumCurrency   = successResp.PremiumCurrency - premiumCurrencyValue;
                         int _remainingEarnedCurrency    = successResp.EarnedCurrency - earnedCurrencyValue;
@@ -407,13 +426,53 @@ namespace AlmeRel.Unity
                         }
 
                     }
-                }, OnStandardVaultInfoFailure);
+                }, failure);
             }, failure);
             
         }
 
         static Action<ITapVault> OnStandardCheckoutSuccess;
         static Action<ITapVault> OnStandardCheckinSucccess;
+
+        /// <summary>
+        /// Set from the start of a checkout or check-in until it answers. Both write the balances
+        /// they read, so one started meanwhile waits for it, and reads what it wrote.
+        /// </summary>
+        private bool isMovingCurrency;
+
+        private IEnumerator WaitForCurrencyMove(Action move)
+        {
+            while (isMovingCurrency)
+            {
+                yield return null;
+            }
+            move();
+        }
+
+        /// <summary>
+        /// Wraps a checkout or check-in callback so that the next one may start when it runs.
+        /// </summary>
+        private Action<ITapVault> EndCurrencyMove(Action<ITapVault> success)
+        {
+            return vault => {
+                isMovingCurrency = false;
+                if (success != null)
+                {
+                    success(vault);
+                }
+            };
+        }
+
+        private Action<int, string> EndCurrencyMove(Action<int, string> failure)
+        {
+            return (code, message) => {
+                isMovingCurrency = false;
+                if (failure != null)
+                {
+                    failure(code, message);
+                }
+            };
+        }
 
         private void OnStandardVaultInfoFailure(int errorCode, string message)
         {

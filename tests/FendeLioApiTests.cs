@@ -79,6 +79,14 @@ namespace AlmeRel.Unity.Tests
             Assert.Equal(before.EarnedCurrency + 20, after.EarnedCurrency);
             Assert.Equal(before.DailyExportCount + 1, after.DailyExportCount);
             RunUntil(() => economy.ServerSaid("POST /sdk/v1/standardcurrencyexportqueues/users/1/games/1 201"));
+
+            // Two started together: the second reads what the first wrote, so neither is lost.
+            ITapVault first = null;
+            FendeLio.CheckoutCurrency(1, 10, vault => { first = vault; });
+            ITapVault second = Await<ITapVault>((ok, fail) => FendeLio.CheckoutCurrency(1, 10, ok, fail)).Value;
+            Assert.Equal(after.EarnedCurrency + 10, first.EarnedCurrency);
+            Assert.Equal(after.EarnedCurrency + 20, second.EarnedCurrency);
+            Assert.Equal(after.DailyExportCount + 2, second.DailyExportCount);
         }
 
         [Fact]
@@ -98,12 +106,19 @@ namespace AlmeRel.Unity.Tests
         }
 
         [Fact]
-        public void CheckoutWithUnknownTokenGivesServersDetail()
+        public void CheckoutAndCheckinFailuresGiveServersDetail()
         {
             FendeLio.SetCurrentUser(new TapUser(1, "demouser", "unknown"));
             var refused = Await<ITapVault>((ok, fail) => FendeLio.CheckoutCurrency(1, 1, ok, fail));
             Assert.Equal(401, refused.Code);
             Assert.Equal("Invalid or missing token", refused.Message);
+
+            // A player with no vault for this game: the vault read inside the move fails.
+            Await<ITapUser>((ok, fail) => FendeLio.Login("newplayer", "secret", ok, fail));
+            var noVault = Await<ITapVault>((ok, fail) => FendeLio.CheckoutCurrency(1, 1, ok, fail));
+            Assert.Equal(404, noVault.Code);
+            Assert.Equal("Vault not found", noVault.Message);
+            Assert.Equal(404, Await<ITapVault>((ok, fail) => FendeLio.CheckinCurrency(1, 1, ok, fail)).Code);
         }
 
         [Fact]

@@ -65,17 +65,17 @@ namespace AlmeRel.Unity.Tests
             }
         }
 
-        private static void TypeSignIn(string password)
+        private static void TypeSignIn(string username, string password)
         {
             ShowSignIn();
-            Type("Panel-Login/InputField-Username", "demouser");
+            Type("Panel-Login/InputField-Username", username);
             Type("Panel-Login/InputField-Password", password);
             Click("Panel-Login/Button-Login");
         }
 
         private static void ShowDetail()
         {
-            TypeSignIn("password");
+            TypeSignIn("demouser", "password");
             Settle();
         }
 
@@ -115,7 +115,7 @@ namespace AlmeRel.Unity.Tests
         [Fact]
         public void WrongPasswordShowsServersError()
         {
-            TypeSignIn("wrong");
+            TypeSignIn("demouser", "wrong");
             Settle();
             Assert.Equal("Error: 401 Invalid username or password", TextOf("Panel-Login/Text-Response"));
             Assert.True(Shows("Panel-Login"));
@@ -124,7 +124,7 @@ namespace AlmeRel.Unity.Tests
         [Fact]
         public void SignInShowsSpinnerWhileOut_ThenDetailWithTotals()
         {
-            TypeSignIn("password");
+            TypeSignIn("demouser", "password");
             Assert.True(Shows("Black-Overlay"));
             float angle = Find("Black-Overlay/loading").localRotation.z;
             FrameLoop.RunFrame(0.1f);
@@ -226,9 +226,10 @@ namespace AlmeRel.Unity.Tests
         }
 
         [Fact]
-        public void LogoutReturnsToSignIn()
+        public void LogoutReturnsToSignIn_ForWhoeverSignedIn()
         {
-            ShowDetail();
+            TypeSignIn("newplayer", "secret");
+            Settle();
             Click("Panel-TapDetail/Button-Logout");
             Settle();
             Assert.True(Shows("Panel-Login"));

@@ -176,8 +176,7 @@ namespace AlmeRel.Unity.UI
         private void Logout()
         {
             EnableLoading();
-            // Logs out the public username field, not the name typed at sign-in.
-            FendeLio.Logout(username, OnLogoutCompleted, OnLogoutFailure);
+            FendeLio.Logout(FendeLio.CurrentUser.UserName, OnLogoutCompleted, OnLogoutFailure);
         }
 
         private void OnLogoutCompleted(string message)
@@ -352,8 +351,10 @@ namespace AlmeRel.Unity.UI
 
         private void ReturnToTapDetail()
         {
-            // Clearing this before hiding the panel stops the coroutine at its next check.
+            // Stopped here, so that a countdown still waiting out its second does not run on
+            // beside the next one.
             isCountDown = false;
+            StopCoroutine("CountDown");
             DisableInsufficiebtPanel();
             ClearTapInputFields();
             ClearErrorMessage();

@@ -86,6 +86,10 @@ namespace EconomyServer
 
             if (method == "DELETE" && path == "sdk/v1/sign_out")
             {
+                if ((string)body["session"]["username"] != (string)users.First(u => (int)u["id"] == userId)["username"])
+                {
+                    return Error(403, "The token does not belong to this user");
+                }
                 tokens.Remove(token);
                 return Ok(200, new JsonObject { ["detail"] = "Signed out successfully" });
             }

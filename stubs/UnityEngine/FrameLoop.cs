@@ -12,6 +12,8 @@ namespace UnityEngine
         private class Routine
         {
             public IEnumerator Body;
+            public MonoBehaviour Owner;
+            public string Name;
             public object Wait;
             public int Frame;
             public double Time;
@@ -57,17 +59,22 @@ namespace UnityEngine
             }
             foreach (Routine routine in routines.ToArray())
             {
-                if (IsOver(routine))
+                // A routine stopped earlier in this frame is no longer in the list.
+                if (IsOver(routine) && routines.Remove(routine))
                 {
-                    routines.Remove(routine);
                     Step(routine);
                 }
             }
         }
 
-        internal static void StartRoutine(IEnumerator body)
+        internal static void StartRoutine(IEnumerator body, MonoBehaviour owner = null, string name = null)
         {
-            Step(new Routine { Body = body });
+            Step(new Routine { Body = body, Owner = owner, Name = name });
+        }
+
+        internal static void StopRoutines(MonoBehaviour owner, string name)
+        {
+            routines.RemoveAll(r => r.Owner == owner && r.Name == name);
         }
 
         private static bool IsOver(Routine routine)

@@ -1,12 +1,13 @@
 // Stand-in for the Unity engine: web requests sent as real HTTP, off the main thread; the
 // coroutine that waits on Send() resumes in the frame loop once the answer is in.
+using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private static readonly HttpClient client = new HttpClient();
         private readonly Dictionary<string, string> headers = new Dictionary<string, string>();
@@ -28,6 +29,15 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; }
 
         public string error { get; private set; }
+
+        /// <summary>
+        /// Lets go of the handlers and their buffers; the request is not used after this.
+        /// </summary>
+        public void Dispose()
+        {
+            uploadHandler = null;
+            downloadHandler = null;
+        }
 
         public void SetRequestHeader(string name, string value)
         {

@@ -200,7 +200,15 @@ namespace UnityEngine
         public void StartCoroutine(string methodName, object value)
         {
             MethodInfo method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            StartCoroutine((IEnumerator)method.Invoke(this, new object[] { value }));
+            FrameLoop.StartRoutine((IEnumerator)method.Invoke(this, new object[] { value }), this, methodName);
+        }
+
+        /// <summary>
+        /// Stops the coroutines that this behaviour started by that name.
+        /// </summary>
+        public void StopCoroutine(string methodName)
+        {
+            FrameLoop.StopRoutines(this, methodName);
         }
     }
 }
