@@ -10,7 +10,7 @@ namespace AlmeRel.Unity
     public class FendeLio : MonoBehaviour
     {
         static FendeLio _instance;
-        static TapApiManager tapApiManger;
+        static TapApiManager tapApiManager;
         static ITapSettings tapSettings;
         static TapObjectWrapper tapWrapper;
 
@@ -69,7 +69,7 @@ namespace AlmeRel.Unity
             {
                 Debug.LogError("Could not find AlmeRel Setting file. Please create under AlmeRel --> Settings");
             }
-            tapApiManger    = _instance.gameObject.AddComponent<TapApiManager>();
+            tapApiManager   = _instance.gameObject.AddComponent<TapApiManager>();
 
             FendeLio.SetCurrentVault(new TapVault());
             FendeLio.SetCurrentStandardVault(new TapStandardCurrencyVault());
@@ -78,17 +78,17 @@ namespace AlmeRel.Unity
 
         public static void Login(string userName, string password, Action<ITapUser> success = null, Action<int, string> failure = null)
         {
-            tapApiManger.Login(userName, password, success, failure);
+            tapApiManager.Login(userName, password, success, failure);
         }
 
         public static void Logout(string userName, Action<string> success = null, Action<int, string> failure = null)
         {
-            tapApiManger.Logout(userName, success, failure);
+            tapApiManager.Logout(userName, success, failure);
         }
 
         public static void RenewToken(string userName, string password, Action<ITapUser> success = null, Action<int, string> failure = null)
         {
-            tapApiManger.RenewToken(userName, password, success, failure);
+            tapApiManager.RenewToken(userName, password, success, failure);
         }
 
         public static void EnableLoginUI()
@@ -117,7 +117,7 @@ namespace AlmeRel.Unity
         /// <param name="failure">Failure Response</param>
         public static void GetVaultInfo(Action<ITapVault> success = null, Action<int, string> failure = null)
         {
-            tapApiManger.GetVaultsInfo(success, failure);
+            tapApiManager.GetVaultsInfo(success, failure);
         }
 
         [Obsolete("This method is Obsolete. Use CheckoutCurrency instead")]
@@ -140,7 +140,7 @@ namespace AlmeRel.Unity
         /// <param name="failure">Callback function for Failure Response</param>
         public static void CheckoutCurrency(int premiumCurrency, int earnedCurrency, Action<ITapVault> success = null, Action<int, string> failure = null)
         {
-            tapApiManger.CheckoutCurrency(premiumCurrency, earnedCurrency, success, failure);
+            tapApiManager.CheckoutCurrency(premiumCurrency, earnedCurrency, success, failure);
         }
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace AlmeRel.Unity
         /// <param name="failure">Callback function for Failure Response</param>
         public static void CheckinCurrency(int premiumCurrency, int earnedCurrency, Action<ITapVault> success = null, Action<int, string> failure = null)
         {
-            tapApiManger.CheckinCurrency(premiumCurrency, earnedCurrency, success, failure);
+            tapApiManager.CheckinCurrency(premiumCurrency, earnedCurrency, success, failure);
         }
 
         /// <summary>

@@ -17,9 +17,9 @@ namespace AlmeRel.Unity
         private UnityWebRequest WebRequestType(string url, string json, string requestType = "POST")
         {
             UnityWebRequest tapWebRequest = new UnityWebRequest(url, requestType);
-            byte[] tapBodyWriter = System.Text.Encoding.UTF8.GetBytes(json);
+            byte[] bodyRaw = System.Text.Encoding.UTF8.GetBytes(json);
 
-            tapWebRequest.uploadHandler = new UploadHandlerRaw(tapBodyWriter);
+            tapWebRequest.uploadHandler = new UploadHandlerRaw(bodyRaw);
             tapWebRequest.downloadHandler = new DownloadHandlerBuffer();
             tapWebRequest.SetRequestHeader(TapVariables.HeadContent, TapVariables.HeadContentValue);
 
@@ -277,17 +277,17 @@ namespace AlmeRel.Unity
         private void GetStandardVaultInfo(Action<ITapStandardCurrencyVault> success = null, Action<int, string> failure = null)
         {
             string url = TapVariables.BaseApiURL + TapVariables.ApiGet + TapVariables.ApiGetStdVaultByGame + FendeLio.Settings.AppID;
-            StartCoroutine(SendGetRequest(url, responserep => {
-                ITapStandardCurrencyVault stdvaultResponse = DeserializeStandardCurrencyVaultObject(responserep);
+            StartCoroutine(SendGetRequest(url, response => {
+                ITapStandardCurrencyVault stdvaultResponse = DeserializeStandardCurrencyVaultObject(response);
                 FendeLio.SetCurrentStandardVault(stdvaultResponse);
                 if (success != null)
                 {
                     success(stdvaultResponse);
                 }
-            }, (code, responserep) => {
+            }, (code, response) => {
                 if (failure != null)
                 {
-                    string message = DeserializeFailureResponse(responserep);
+                    string message = DeserializeFailureResponse(response);
                     failure(code, message);
                 }
             }));
@@ -432,7 +432,7 @@ namespace AlmeRel.Unity
         }
 
         static Action<ITapVault> OnStandardCheckoutSuccess;
-        static Action<ITapVault> OnStandardCheckinSucccess;
+        static Action<ITapVault> OnStandardCheckinSuccess;
 
         /// <summary>
         /// Set from the start of a checkout or check-in until it answers. Both write the balances
@@ -660,13 +660,13 @@ namespace AlmeRel.Unity
             {
                 return string.Format("Exception : '{0}' , Json Response : {1} ", jsonErr, jsonresponse);
             }
-            catch(NullReferenceException nullRefReference)
+            catch(NullReferenceException nullRefException)
             {
-                return nullRefReference.StackTrace;
+                return nullRefException.StackTrace;
             }
-            catch(ArgumentOutOfRangeException tapOutRangeRefExcep)
+            catch(ArgumentOutOfRangeException outOfRangeException)
             {
-                return tapOutRangeRefExcep.StackTrace;
+                return outOfRangeException.StackTrace;
             }
         }
 

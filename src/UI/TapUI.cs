@@ -24,7 +24,7 @@ namespace AlmeRel.Unity.UI
         /// </summary>
         private int returnTime = 30;
         private bool isLoading;
-        private float loadinRotAngle;
+        private float loadingRotAngle;
         /// <summary>
         /// Cleared by ReturnToTapDetail so that a running CountDown stops early and does not return
         /// a second time.
@@ -114,8 +114,8 @@ namespace AlmeRel.Unity.UI
             {
                 // The angle grows without bound; Quaternion.Euler accepts any value, and the
                 // negative sign turns the spinner clockwise.
-                loadinRotAngle += loadingRotSpeed * Time.deltaTime;
-                loadingImg.transform.localRotation = Quaternion.Euler(0, 0, -loadinRotAngle);
+                loadingRotAngle += loadingRotSpeed * Time.deltaTime;
+                loadingImg.transform.localRotation = Quaternion.Euler(0, 0, -loadingRotAngle);
             }
 
         }
@@ -258,10 +258,10 @@ namespace AlmeRel.Unity.UI
 
         private void CheckoutCurrency(int _premiumCurrency, int _earnedCurrency)
         {
-            FendeLio.CheckoutCurrency(_premiumCurrency, _earnedCurrency, CheckoutCurrencySucess, CheckoutCurrencyFailure);
+            FendeLio.CheckoutCurrency(_premiumCurrency, _earnedCurrency, CheckoutCurrencySuccess, CheckoutCurrencyFailure);
         }
 
-        private void CheckoutCurrencySucess(ITapVault vault)
+        private void CheckoutCurrencySuccess(ITapVault vault)
         {
             //updates vault UI
             txtResponseInVaultGem.text = vault.PremiumCurrency.ToString();
@@ -319,10 +319,10 @@ namespace AlmeRel.Unity.UI
 
         private void CheckinCurrency(int _premiumCurrency, int _earnedCurrency)
         {
-            FendeLio.CheckinCurrency(_premiumCurrency, _earnedCurrency, CheckinCurrencySucess, CheckinCurrencyFailure);
+            FendeLio.CheckinCurrency(_premiumCurrency, _earnedCurrency, CheckinCurrencySuccess, CheckinCurrencyFailure);
         }
 
-        private void CheckinCurrencySucess(ITapVault vault)
+        private void CheckinCurrencySuccess(ITapVault vault)
         {
             //updates vault UI
             txtResponseInVaultGem.text = vault.PremiumCurrency.ToString();
@@ -355,7 +355,7 @@ namespace AlmeRel.Unity.UI
             // beside the next one.
             isCountDown = false;
             StopCoroutine("CountDown");
-            DisableInsufficiebtPanel();
+            DisableInsufficientPanel();
             ClearTapInputFields();
             ClearErrorMessage();
         }
@@ -383,7 +383,7 @@ namespace AlmeRel.Unity.UI
             panelTapDetail.SetActive(false);
         }
 
-        private void DisableInsufficiebtPanel()
+        private void DisableInsufficientPanel()
         {
             panelTapDetail.SetActive(true);
             panelInsufficient.SetActive(false);
