@@ -168,8 +168,8 @@ namespace AlmeRel.Unity
             StartCoroutine(SendPostRequest(tapwebrequest, response => {
                     JObject jsonresp    = JObject.Parse(response);
                     var tapuserdata     = jsonresp["data"];
-                    var username        = ((JValue)tapuserdata["username"]).ToString();
-                    var userToken       = ((JValue)tapuserdata["user_token"]).ToString();
+                    var username        = tapuserdata["username"].ToString();
+                    var userToken       = tapuserdata["user_token"].ToString();
                     var userId          = tapuserdata["user_id"].ToObject<int>();
                     var tapUser         = new TapUser(userId, username, userToken);
                     FendeLio.SetCurrentUser(tapUser);
@@ -203,7 +203,7 @@ namespace AlmeRel.Unity
                 {
                     JObject jsonresp = JObject.Parse(response);
                     var tapuserdata = jsonresp["data"];
-                    var logoutMessages = ((JValue)tapuserdata["detail"]).ToString();
+                    var logoutMessages = tapuserdata["detail"].ToString();
                     success(logoutMessages);
 
                 }
@@ -230,8 +230,8 @@ namespace AlmeRel.Unity
             StartCoroutine(SendPostRequest(tapwebrequest, response => {
                 JObject jsonresp    = JObject.Parse(response);
                 var tapuserdata     = jsonresp["data"];
-                var username        = ((JValue)tapuserdata["username"]).ToString();
-                var userToken       = ((JValue)tapuserdata["new_token"]).ToString();
+                var username        = tapuserdata["username"].ToString();
+                var userToken       = tapuserdata["new_token"].ToString();
                 var userId          = tapuserdata["id"].ToObject<int>();
                 var tapUser         = new TapUser(userId,username, userToken);
                 FendeLio.SetCurrentUser(tapUser);
@@ -493,7 +493,7 @@ namespace AlmeRel.Unity
         {
             string getvaultUrl      = TapVariables.BaseApiURL + TapVariables.ApiGetVaultByGame + FendeLio.CurrentUser.UserID + "/games/" + FendeLio.Settings.AppID;
             JObject jsonValue       = CreateVaultJObject(_vaultID, _premiumCurrency, _earnedCurrency, _importCount, _exportCount);
-            JProperty jsonData      = new JProperty("data", JObject.FromObject(jsonValue));
+            JProperty jsonData      = new JProperty("data", jsonValue);
             JObject jsonVaultValue  = new JObject(jsonData);
             string json             = JsonConvert.SerializeObject(jsonVaultValue);
             
@@ -526,7 +526,7 @@ namespace AlmeRel.Unity
         private void StandardCurrencyExportQueue(int _premiumCurrency, int _earnedCurrency, bool completed)
         {
             JObject jsonValue = CreateStdExportQueueJObject(_premiumCurrency, _earnedCurrency, "export", completed);
-            JProperty jsonData = new JProperty("standard_currency_export_queue", JObject.FromObject(jsonValue));
+            JProperty jsonData = new JProperty("standard_currency_export_queue", jsonValue);
             JObject jsonObjectValue = new JObject(jsonData);
             string json = JsonConvert.SerializeObject(jsonObjectValue);
             
@@ -542,7 +542,7 @@ namespace AlmeRel.Unity
         private void StandardCurrencyImportQueue(int _premiumCurrency, int _earnedCurrency, bool completed)
         {
             JObject jsonValue = CreateStdImportQueueJObject(_premiumCurrency, _earnedCurrency, "import", completed);
-            JProperty jsonData = new JProperty("standard_currency_import_queue", JObject.FromObject(jsonValue));
+            JProperty jsonData = new JProperty("standard_currency_import_queue", jsonValue);
             JObject jsonObjectValue = new JObject(jsonData);
             string json = JsonConvert.SerializeObject(jsonObjectValue);
 
@@ -615,7 +615,7 @@ namespace AlmeRel.Unity
         {
             JObject jsonresp    = JObject.Parse(jsonresponse);
             var tapvaultdata    = jsonresp["data"];
-            var type            = ((JValue)tapvaultdata["type"]).ToString();
+            var type            = tapvaultdata["type"].ToString();
             var vaultId         = tapvaultdata["id"].ToObject<int>();
             var attr            = tapvaultdata["attributes"];
             var userId          = attr["user_id"].ToObject<int>();
@@ -631,7 +631,7 @@ namespace AlmeRel.Unity
         {
             JObject jsonresp        = JObject.Parse(jsonresponse);
             var tapstdvaultdata     = jsonresp["data"];
-            var type                = ((JValue)tapstdvaultdata["type"]).ToString();
+            var type                = tapstdvaultdata["type"].ToString();
             var vaultId             = tapstdvaultdata["id"].ToObject<int>();
             var attr                = tapstdvaultdata["attributes"];
             var gameId              = attr["game_id"].ToObject<int>();
@@ -654,7 +654,7 @@ namespace AlmeRel.Unity
             {
                 JObject jsonresp = JObject.Parse(jsonresponse);
                 var failureResp = jsonresp["errors"].ToObject<JArray>();
-                return ((JValue)failureResp[0]["detail"]).ToString();
+                return failureResp[0]["detail"].ToString();
             }
             catch(JsonReaderException jsonErr)
             {
