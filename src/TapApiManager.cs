@@ -362,12 +362,9 @@ namespace AlmeRel.Unity
                     }
                     else
                     {
-                        int _tapFailResponse     = 400;
-                        string _tapFailResponseMsg  = "You have exceeded the daily limit";
-
                         if (failure != null)
                         {
-                            failure(_tapFailResponse, _tapFailResponseMsg);
+                            failure(400, "You have exceeded the daily limit");
                         }
 
                     }
@@ -417,12 +414,9 @@ namespace AlmeRel.Unity
                     }
                     else
                     {
-                        int _tapFailResponse     = 400;
-                        string _tapFailResponseMsg  = "You have exceeded the daily limit";
-
                         if (failure != null)
                         {
-                            failure(_tapFailResponse, _tapFailResponseMsg);
+                            failure(400, "You have exceeded the daily limit");
                         }
 
                     }
@@ -566,7 +560,7 @@ namespace AlmeRel.Unity
         /// <returns></returns>
         private JObject CreateVaultJObject(int vaultId, int premiumCurrency, int earnedCurrency, int importCount, int exportCount)
         {
-            var json = new JObject
+            return new JObject
             {
                 {"type", "vault" },
                 {"attributes" , new JObject
@@ -577,33 +571,28 @@ namespace AlmeRel.Unity
                     {"daily_export_count", exportCount }
                 } }
             };
-            return json;
         }
 
         private JObject CreateStdExportQueueJObject(int premiumExportValue, int earnedExportValue, string type, bool completed)
         {
-            var json = new JObject
+            return new JObject
             {
                 {"earned_export_value", earnedExportValue },
                 {"premium_export_value", premiumExportValue },
                 {"type", type },
                 {"completed", completed }
             };
-
-            return json;
         }
 
         private JObject CreateStdImportQueueJObject(int premiumImportValue, int earnedImportValue, string type, bool completed)
         {
-            var json = new JObject
+            return new JObject
             {
                 {"earned_import_value", earnedImportValue },
                 {"premium_import_value", premiumImportValue },
                 {"type", type },
                 {"completed", completed }
             };
-
-            return json;
         }
 
         /// <summary>
